@@ -1,8 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
-public class TalkCanvas : MonoBehaviour
+public class PlayerScreenCanvas : MonoBehaviour
 {
-    public static TalkCanvas instance;
+    public static PlayerScreenCanvas instance;
 
     //positionにオブジェをセット
     public Transform followTarget;
