@@ -30,6 +30,17 @@ public abstract class World : IDisposable
         return GameScene.instance;
     }
 
+    /// <summary>Presses Esc in the game scene and returns the menu it opened.</summary>
+    protected static Menu OpenMenu()
+    {
+        Input.PressKey(KeyCode.Escape);
+        Scenes.Run(0.1f);
+        return Find<Menu>(GameScene.instance.player.canvas);
+    }
+
+    /// <summary>The sound effects played so far, by name.</summary>
+    protected static string[] Sounds() => AudioManager.Instance.SEObj.oneShots.Select(c => c.name).ToArray();
+
     protected static T Find<T>(Component root) => root.GetComponentsInChildren<T>(true).Single();
 
     protected static T Behaviour<T>(params (string field, object value)[] fields) where T : StateMachineBehaviour, new()
