@@ -95,9 +95,20 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>Its transform is at its feet: a move that would sink into a solid box stops on the box's top.</summary>
     public class CharacterController : Collider
     {
-        public void Move(Vector3 motion) => transform.position = transform.position + motion;
+        public void Move(Vector3 motion)
+        {
+            Vector3 from = transform.position, to = from + motion;
+            foreach (BoxCollider box in Physics.Colliders(~0).Where(b => !b.isTrigger && b.gameObject != gameObject))
+            {
+                box.Bounds(out Vector3 min, out Vector3 max);
+                if (to.x >= min.x && to.x <= max.x && to.z >= min.z && to.z <= max.z && from.y >= max.y - 1e-4f && to.y < max.y)
+                    to.y = max.y;
+            }
+            transform.position = to;
+        }
     }
 
     public struct RaycastHit
@@ -109,7 +120,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        static IEnumerable<BoxCollider> Colliders(int layerMask) => EngineHost.objects
+        internal static IEnumerable<BoxCollider> Colliders(int layerMask) => EngineHost.objects
             .Where(o => !o.destroyed && o.activeInHierarchy && (layerMask & (1 << o.layer)) != 0)
             .SelectMany(o => o.components.OfType<BoxCollider>()).Where(c => c.enabled && !c.destroyed);
 

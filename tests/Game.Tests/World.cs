@@ -30,6 +30,30 @@ public abstract class World : IDisposable
         return GameScene.instance;
     }
 
+    /// <summary>A townsperson with random looks (mobID 0), in the game scene.</summary>
+    protected static MobCharacters AddMob(Vector3 position)
+    {
+        MobCharacters mob = Scenes.BuildCharacter<MobCharacters>(GameScene.instance.transform, "mob", position);
+        var hair = Scenes.Child(mob.gameObject, "Hair").AddComponent<SkinnedMeshRenderer>();
+        Scenes.Set(mob, "hairs", new System.Collections.Generic.List<SkinnedMeshRenderer> { hair });
+        Scenes.Set(mob, "body", Scenes.Child(mob.gameObject, "Body").AddComponent<SkinnedMeshRenderer>());
+        Scenes.Set(mob, "obakaColors", new System.Collections.Generic.List<int>());
+        Scenes.Set(mob, "kasikoiColors", new System.Collections.Generic.List<int>());
+        Scenes.Set(mob, "nearDistance", 10f);
+        Scenes.Set(mob, "moveSpeed", 2f);
+        Scenes.Set(mob, "myCharacterController", mob.gameObject.AddComponent<MyCharacterController>());
+        return mob;
+    }
+
+    /// <summary>A mouse press, then its release a frame later.</summary>
+    protected static void Click()
+    {
+        Input.PressMouse(0);
+        EngineHost.Frame(1 / 60f);
+        Input.ReleaseMouse(0);
+        EngineHost.Frame(1 / 60f);
+    }
+
     /// <summary>Presses Esc in the game scene and returns the menu it opened.</summary>
     protected static Menu OpenMenu()
     {
