@@ -338,7 +338,7 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("readFromFlags("))
         {
             string[] strs = ArgsParser(str);
-            PlayerData.Instance.ReadFromFlags(int.Parse(strs[0]));
+            targetAnimator.SetInteger(intParamName, PlayerData.Instance.ReadFromFlags(int.Parse(strs[0])) ? 1 : 0);
         }
         if (str.Contains("writeToFlags("))
         {

@@ -39,6 +39,9 @@ namespace UnityEngine
             return map[original];
         }
 
+        public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.objects
+            .Where(o => !o.destroyed && o.activeInHierarchy).SelectMany(o => o.components.OfType<T>()).ToArray();
+
         public static void Destroy(Object obj)
         {
             if (obj) EngineHost.pendingDestroy.Add(obj);

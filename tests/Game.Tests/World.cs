@@ -65,6 +65,16 @@ public abstract class World : IDisposable
     /// <summary>The sound effects played so far, by name.</summary>
     protected static string[] Sounds() => AudioManager.Instance.SEObj.oneShots.Select(c => c.name).ToArray();
 
+    protected static object Field(object target, string name)
+    {
+        for (Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null) return f.GetValue(target);
+        }
+        throw new ArgumentException(name);
+    }
+
     protected static T Find<T>(Component root) => root.GetComponentsInChildren<T>(true).Single();
 
     protected static T Behaviour<T>(params (string field, object value)[] fields) where T : StateMachineBehaviour, new()
