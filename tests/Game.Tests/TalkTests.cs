@@ -17,7 +17,7 @@ public class TalkTests : World
     }
 
     static TextWindow[] Bubbles() => PlayerScreenCanvas.instance.GetComponentsInChildren<TextWindow>();
-    static bool Ended(TextWindow w) => ((Animator)typeof(TextWindow).GetField("animator", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w)).GetBool("isEnd");
+    static bool Ended(TextWindow w) => ((Animator)Field(w, "animator")).GetBool("isEnd");
 
     [Fact]
     public void CharacterTalksInABubbleWithItsFaceAndLips()

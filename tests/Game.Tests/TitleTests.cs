@@ -257,7 +257,7 @@ public class TitleTests : World
     {
         PlayerData.Instance.RegistToUser("PlayerName", "Taro");
         PlayerData.Instance.Save(4);
-        typeof(PlayerData).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        NewPlayerData();
 
         Assert.Equal("Taro", PlayerData.Instance.getMeta(4)["PlayerName"]);
         Assert.False(PlayerData.Instance.user.ContainsKey("PlayerName"));

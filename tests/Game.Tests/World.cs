@@ -16,7 +16,7 @@ public abstract class World : IDisposable
 
     protected World()
     {
-        typeof(PlayerData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        NewPlayerData();
         UnityEngine.Random.InitState(7);
         title = Scenes.Start(dataPath);
         Scenes.Run(0.1f);
@@ -65,15 +65,10 @@ public abstract class World : IDisposable
     /// <summary>The sound effects played so far, by name.</summary>
     protected static string[] Sounds() => AudioManager.Instance.SEObj.oneShots.Select(c => c.name).ToArray();
 
-    protected static object Field(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null) return f.GetValue(target);
-        }
-        throw new ArgumentException(name);
-    }
+    protected static object Field(object target, string name) => Scenes.Field(target, name).GetValue(target);
+
+    /// <summary>Forgets the game's data, as a new run of the game would: it is read again from the save file.</summary>
+    protected static void NewPlayerData() => typeof(PlayerData).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 
     protected static T Find<T>(Component root) => root.GetComponentsInChildren<T>(true).Single();
 
