@@ -354,6 +354,7 @@ namespace UnityEngine
                     if (o is GameObject go) Collect(go, gone);
                     else gone.Add(o);
                 }
+                gone = gone.Distinct().ToList();
                 foreach (MonoBehaviour b in gone.OfType<MonoBehaviour>().Where(b => b.awoken)) Call(b, "OnDestroy");
                 foreach (Object o in gone)
                 {
