@@ -43,11 +43,11 @@ public class FlagControll : StateMachineBehaviour {
 		}
 
 		// With an empty read list the result stays true, so the parameter becomes 1.
-		bool t = true;
+		bool t = !orOperation || readflagNumbers.Count == 0;
 
 		for(int i = 0; i < readflagNumbers.Count; i ++)
 		{
-			bool readFlag = PlayerData.Instance.ReadFromFlags(readflagNumbers[i]);
+			bool readFlag = PlayerData.Instance.ReadFromFlags(readflagNumbers[i]) != readInverce;
 
 			if (readFlag && orOperation)
 			{

@@ -250,6 +250,15 @@ public class TitleTests : World
         Scenes.Set(write, "orOperation", true);
         write.OnStateEnter(animator, default, 0);
         Assert.Equal(1, animator.GetInteger("Result"));
+        Scenes.Set(write, "readflagNumbers", new System.Collections.Generic.List<int> { 4, 5 });
+        write.OnStateEnter(animator, default, 0);
+        Assert.Equal(0, animator.GetInteger("Result"));
+
+        Scenes.Set(write, "orOperation", false);
+        Scenes.Set(write, "readInverce", true);
+        Scenes.Set(write, "readflagNumbers", new System.Collections.Generic.List<int> { 3 });
+        write.OnStateEnter(animator, default, 0);
+        Assert.Equal(0, animator.GetInteger("Result"));
     }
 
     [Fact]
