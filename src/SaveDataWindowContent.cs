@@ -44,6 +44,7 @@ public class SaveDataWindowContent : MonoBehaviour
 
 		playTimeText.text = "0:00";
 		worldText.text = "";
+		playerNameText.text = "";
 
 		if (metaData != null)
 		{

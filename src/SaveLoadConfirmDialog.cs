@@ -108,6 +108,7 @@ public class SaveLoadConfirmDialog : MonoBehaviour
 			{
 				//記録がない場合は初めから
 				worldID = 104201;
+				worldText.text = "";
 			}
 		}
 	

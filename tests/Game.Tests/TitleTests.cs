@@ -112,6 +112,8 @@ public class TitleTests : World
         Assert.Equal("はじまりの町", window.dialog.worldText.text);
         Assert.Equal("Lv:3", window.dialog.aoiLevel.text);
         Assert.False(window.dialog.aliceLevel.gameObject.activeSelf);
+        window.contnts[2].GetComponent<SaveDataWindowContent>().OnClick();
+        Assert.Equal("", window.dialog.worldText.text);
 
         window.dialog.OnClickBack();
         Assert.False(window.grayMask.activeSelf);
@@ -206,6 +208,7 @@ public class TitleTests : World
         warning.OnClickPositive();
         Assert.Null(PlayerData.Instance.getMeta(2));
         Assert.Equal("", window.contnts[1].GetComponent<SaveDataWindowContent>().worldText.text);
+        Assert.Equal("", window.contnts[1].GetComponent<SaveDataWindowContent>().playerNameText.text);
         Assert.Contains("fire01", Sounds());
     }
 
