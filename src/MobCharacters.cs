@@ -639,6 +639,7 @@ public class MobCharacters : CharacterBase
             targetAnimator.SetInteger("DamageState", 1);
         }
         Debug.Log(damage.ToString() + "damage");
+        HP -= damage;
         if (HP <= 0)
         {
             OnDie();

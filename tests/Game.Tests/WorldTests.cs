@@ -271,6 +271,11 @@ public class WorldTests : World
         Assert.Equal(2, mobAnimator.GetInteger("DamageState"));
         mob.AddDamage(1, new Vector3(0, -10, -1));
         Assert.Equal(2, mobAnimator.GetInteger("DamageState"));
+        Assert.Equal(7, mob.HP);
+        mob.AddDamage(10, new Vector3(0, -10, -1));
+        mob.AddDamage(1, new Vector3(0, 0, -5));
+        Assert.Equal(2, mobAnimator.GetInteger("DamageState"));
+        Assert.Equal(-3, mob.HP);
     }
 
     [Fact]
