@@ -14,11 +14,13 @@ public class RotationCanceller : MonoBehaviour
     float positionRate;
 
     Vector3 targetStartPosition;
+    Quaternion targetStartRotation;
     Vector3 gazeStartPosition;
     // Use this for initialization
     void Start()
     {
         targetStartPosition = target.position;
+        targetStartRotation = target.rotation;
         gazeStartPosition = gazeTarget.position;
     }
 
@@ -35,15 +37,15 @@ public class RotationCanceller : MonoBehaviour
         Debug.DrawRay(transform.position + new Vector3 (0,1,0), Vector3.forward * 1, Color.blue);
         
         Debug.Log(radAngle * 180 / Mathf.PI - 90);
-        // The offset is added to target's current yaw each frame.
-        target.rotation = Quaternion.Euler(target.rotation.eulerAngles.x, target.rotation.eulerAngles.y + (radAngle * 180 / Mathf.PI - 90), target.rotation.eulerAngles.z);
+        // The offset is added to target's yaw at Start.
+        target.rotation = Quaternion.Euler(target.rotation.eulerAngles.x, targetStartRotation.eulerAngles.y + (radAngle * 180 / Mathf.PI - 90), target.rotation.eulerAngles.z);
         
         
         Vector3 movement = gazeTarget.position - gazeStartPosition;
 
         Debug.Log(movement);
         // Only x and z are shifted. Height is kept.
-        target.transform.position = new Vector3(target.transform.position.x - movement.x, target.transform.position.y, target.transform.position.z - movement.z);
+        target.transform.position = new Vector3(targetStartPosition.x - movement.x, target.transform.position.y, targetStartPosition.z - movement.z);
 
     }
 }

@@ -168,6 +168,7 @@ public class HelperTests : World
         gaze.transform.rotation = Quaternion.Euler(0, 30, 0);
         gaze.transform.position = new Vector3(1, 5, 2);
         EngineHost.Frame(0.01f);
+        EngineHost.Frame(0.01f);
         Assert.Equal(new Vector3(-1, 0, -2).ToString(), target.transform.position.ToString());
         Assert.Equal(330, target.transform.rotation.eulerAngles.y, 1);
     }
