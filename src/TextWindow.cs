@@ -90,13 +90,12 @@ public class TextWindow : MonoBehaviour
                 message = message.Replace("[player]", PlayerData.Instance.user["PlayerName"]);
             Debug.Log(message);
 
-
+        textMessage.text = message;
         bg.GetComponent<RectTransform>().sizeDelta = new Vector2(bg.GetComponent<RectTransform>().sizeDelta.x, textMessage.preferredHeight + contentSizeoffset);
 
         GetComponent<RectTransform>().sizeDelta = new Vector2(GetComponent<RectTransform>().sizeDelta.x, textMessage.preferredHeight + contentSizeoffset);
 
         characterName.text = charaName;
-        textMessage.text = message;
         lifeTime = time;
 
         parent = conductor;

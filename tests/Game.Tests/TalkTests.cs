@@ -155,6 +155,8 @@ public class TalkTests : World
 
         aoi.talk(1000003, 1f, false, true);
         Assert.Equal(60, Bubbles().Last().GetComponent<RectTransform>().sizeDelta.y);
+        Bubbles().Last().SetMessage("アオイ", "1\n2\n3", 1f, aoi.conductor);
+        Assert.Equal(80, Bubbles().Last().GetComponent<RectTransform>().sizeDelta.y);
         Scenes.Run(1.2f);
         Assert.True(Ended(Bubbles().Last()));
         Assert.Equal(0, face.GetInteger("Face"));
