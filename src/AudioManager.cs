@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class AudioManager : MonoBehaviour
@@ -34,22 +35,22 @@ public class AudioManager : MonoBehaviour
     {
         if (PlayerData.Instance.user.ContainsKey("bgm"))
         {
-            bgmVolume = float.Parse(PlayerData.Instance.user["bgm"]);
+            bgmVolume = float.Parse(PlayerData.Instance.user["bgm"], CultureInfo.InvariantCulture);
         }
         else
         {
             PlayerData.Instance.user.Add("bgm", "0.5");
-            bgmVolume = float.Parse(PlayerData.Instance.user["bgm"]);
+            bgmVolume = float.Parse(PlayerData.Instance.user["bgm"], CultureInfo.InvariantCulture);
         }
 
         if (PlayerData.Instance.user.ContainsKey("se"))
         {
-            seVolume = float.Parse(PlayerData.Instance.user["se"]);
+            seVolume = float.Parse(PlayerData.Instance.user["se"], CultureInfo.InvariantCulture);
         }
         else
         {
             PlayerData.Instance.user.Add("se", "0.5");
-            seVolume = float.Parse(PlayerData.Instance.user["se"]);
+            seVolume = float.Parse(PlayerData.Instance.user["se"], CultureInfo.InvariantCulture);
         }
     }
 

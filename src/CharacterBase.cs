@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 using System.Collections.Generic;
 
 // キャラクタの移動区分けするコンポーネント
@@ -127,7 +128,7 @@ public class CharacterBase : MonoBehaviour
         }
         if (item.paramType == 2)
         {
-            targetAnimator.SetFloat(item.paramName, float.Parse(item.param));
+            targetAnimator.SetFloat(item.paramName, float.Parse(item.param, CultureInfo.InvariantCulture));
         }
         item.isActive = false;
     }
@@ -198,7 +199,7 @@ public class CharacterBase : MonoBehaviour
             Vector3 playerPosition = GameScene.instance.player.transform.position;
             Vector2 player = new Vector2(playerPosition.x,playerPosition.z);
             
-            if(Vector2.Distance(own,player) < float.Parse(strs[0]))
+            if(Vector2.Distance(own,player) < float.Parse(strs[0], CultureInfo.InvariantCulture))
             {
                 targetAnimator.SetInteger(intParamName, 1);
             }
@@ -288,7 +289,7 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("chasePlayer("))
         {
             string[] strs = ArgsParser(str);
-            walkLimitTimer = float.Parse(strs[0]);
+            walkLimitTimer = float.Parse(strs[0], CultureInfo.InvariantCulture);
             chaser.target = GameScene.instance.player.transform;
             chaser.transform.SetParent(base.transform.parent);
             isChase = true;
@@ -361,7 +362,7 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("checkActionTimer("))
         {
             string[] strs = ArgsParser(str);
-            if (actionTimerForAnimator > float.Parse(strs[0]))
+            if (actionTimerForAnimator > float.Parse(strs[0], CultureInfo.InvariantCulture))
             {
                 targetAnimator.SetInteger(intParamName, 1);
             }
@@ -434,39 +435,39 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("setInvincibleTime("))
         {
             string[] strs = ArgsParser(str);
-            invincibleTime = float.Parse(strs[0]);
+            invincibleTime = float.Parse(strs[0], CultureInfo.InvariantCulture);
         }
         if (str.Contains("setWalkMinDistance("))
         {
             string[] strs = ArgsParser(str);
-            walkMinDistance = float.Parse(strs[0]);
+            walkMinDistance = float.Parse(strs[0], CultureInfo.InvariantCulture);
         }
 
         if (str.Contains("setPlayerSpeed("))
         {
             string[] strs = ArgsParser(str);
-            float speed = float.Parse(strs[0]);
+            float speed = float.Parse(strs[0], CultureInfo.InvariantCulture);
             GameScene.instance.player.moveSpeed = speed;
         }
 
         if (str.Contains("setPlayerJumpPower("))
         {
             string[] strs = ArgsParser(str);
-            float jumpPower = float.Parse(strs[0]);
+            float jumpPower = float.Parse(strs[0], CultureInfo.InvariantCulture);
            GameScene.instance.player.jumpPower = jumpPower;
         }
         if (str.Contains("setPlayerScale("))
         {
             string[] strs = ArgsParser(str);
-            float scaleX = float.Parse(strs[0]);
-            float scaleZ = float.Parse(strs[1]);
+            float scaleX = float.Parse(strs[0], CultureInfo.InvariantCulture);
+            float scaleZ = float.Parse(strs[1], CultureInfo.InvariantCulture);
             iTween.ScaleTo(GameScene.instance.player.gameObject,iTween.Hash( "x", scaleX , "y", scaleX, "z", scaleX, "time", scaleZ, "isLocal", true));
         }
 
         if (str.Contains("setCameraDistance("))
         {
             string[] strs = ArgsParser(str);
-            float distance = float.Parse(strs[0]);
+            float distance = float.Parse(strs[0], CultureInfo.InvariantCulture);
             GameScene.instance.player.mainCamera.farClipPlane = distance;
         }
     }

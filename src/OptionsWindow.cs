@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -19,7 +20,7 @@ public class OptionsWindow : MonoBehaviour
 
     void SetVolume(string key, float volume)
     {
-        PlayerData.Instance.RegistToUser(key, volume.ToString());
+        PlayerData.Instance.RegistToUser(key, volume.ToString(CultureInfo.InvariantCulture));
         AudioManager.Instance.ReloadSettings();
         AudioManager.Instance.ApllyBgmVolume(AudioManager.Instance.bgmVolume);
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -84,7 +85,7 @@ public class ParamSetter : StateMachineBehaviour
 
 		if (paramType == ParamType.floatType)
 		{
-			targetAnimator.SetFloat(paramName, float.Parse(param));
+			targetAnimator.SetFloat(paramName, float.Parse(param, CultureInfo.InvariantCulture));
 		}
 	}
 

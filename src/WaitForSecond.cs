@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -70,13 +71,13 @@ public class WaitForSecond : StateMachineBehaviour
             if (paramType == ParamType.intType)
             {
                 // int.Parse and float.Parse throw FormatException on text that does not parse;
-                // float.Parse follows the current culture's decimal separator.
+                // float.Parse reads a dot as the decimal separator whatever the culture.
                 animator.SetInteger(paramName, int.Parse(param));
             }
 
             if (paramType == ParamType.floatType)
             {
-                animator.SetFloat(paramName, float.Parse(param));
+                animator.SetFloat(paramName, float.Parse(param, CultureInfo.InvariantCulture));
             }
         }
 

@@ -39,7 +39,7 @@ public class HelperTests : World
         Enter(exit);
         Assert.Equal(7, animator.GetInteger("Step"));
         Assert.Equal(0, animator.GetFloat("Speed"));
-        stay.OnStateUpdate(animator, default, 0);
+        WithCommaDecimals(() => stay.OnStateUpdate(animator, default, 0));
         Assert.Equal(1.5f, animator.GetFloat("Speed"));
         Assert.False(animator.GetBool("Done"));
         exit.OnStateExit(animator, default, 0);
@@ -70,6 +70,9 @@ public class HelperTests : World
         Assert.Equal(0, animator.GetInteger("Late"));
         Scenes.Run(0.2f);
         Assert.Equal(3, animator.GetInteger("Late"));
+        Enter(Behaviour<WaitForSecond>(("paramName", "Rate"), ("paramType", WaitForSecond.ParamType.floatType), ("param", "0.25")));
+        WithCommaDecimals(() => Scenes.Run(0.05f));
+        Assert.Equal(0.25f, animator.GetFloat("Rate"));
 
         WaitForSecond inState = Behaviour<WaitForSecond>(("paramName", "Flag"), ("param", "1"), ("duration", 0.5f), ("isOnlyThisState", true));
         Enter(inState);
@@ -79,6 +82,11 @@ public class HelperTests : World
         EngineHost.Frame(0.2f);
         inState.OnStateUpdate(animator, default, 0);
         Assert.True(animator.GetBool("Flag"));
+
+        WaitForSecond inStateFloat = Behaviour<WaitForSecond>(("paramName", "Pace"), ("paramType", WaitForSecond.ParamType.floatType), ("param", "0.75"), ("isOnlyThisState", true));
+        Enter(inStateFloat);
+        WithCommaDecimals(() => inStateFloat.OnStateUpdate(animator, default, 0));
+        Assert.Equal(0.75f, animator.GetFloat("Pace"));
     }
 
     class Recorder : MonoBehaviour

@@ -138,7 +138,7 @@ public class MenuTests : World
     public void VolumesComeFromUserDataAndTheOptionsWindow()
     {
         AudioManager audio = AudioManager.Instance;
-        audio.ReloadSettings();
+        WithCommaDecimals(audio.ReloadSettings);
         Assert.Equal(0.5f, audio.bgmVolume);
         Assert.Equal("0.5", PlayerData.Instance.user["se"]);
 
@@ -147,7 +147,7 @@ public class MenuTests : World
         menu.OpenOption();
         OptionsWindow options = Find<OptionsWindow>(menu);
         options.SetBgmVolume(0.25f);
-        options.SetSeVolume(0.75f);
+        WithCommaDecimals(() => options.SetSeVolume(0.75f));
         Assert.Equal(0.25f, audio.bgmVolume);
         Assert.Equal(0.25f, audio.BGMObj.volume);
         Assert.Equal(0.75f, audio.seVolume);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -52,6 +53,14 @@ public abstract class World : IDisposable
         EngineHost.Frame(1 / 60f);
         Input.ReleaseMouse(0);
         EngineHost.Frame(1 / 60f);
+    }
+
+    /// <summary>Runs act where a comma is the decimal separator, as on a German system.</summary>
+    protected static void WithCommaDecimals(Action act)
+    {
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { act(); } finally { CultureInfo.CurrentCulture = culture; }
     }
 
     /// <summary>Presses Esc in the game scene and returns the menu it opened.</summary>

@@ -129,7 +129,9 @@ public class WorldTests : World
         Assert.Equal(1, Command("isPlayerRight()"));
 
         Scenes.Run(0.5f);
-        Assert.Equal(1, Command("checkActionTimer(0.4)"));
+        int late = 0;
+        WithCommaDecimals(() => late = Command("checkActionTimer(0.4)"));
+        Assert.Equal(1, late);
         Assert.Equal(0, Command("resetActionTimer()$checkActionTimer(0.4)"));
 
         Assert.Equal(1, Command("writeToCharacterFlags(door,open)$readFromCharacterFlags(door,open)"));
