@@ -703,7 +703,7 @@ public class CharacterBase : MonoBehaviour
     //キャラクタのダメージ処理
     public virtual void AddDamage(float damage,Vector3 impact)
     {
-        if (HP < 0||invincibleTime > 0)
+        if (HP <= 0||invincibleTime > 0)
         {
             return;
         }

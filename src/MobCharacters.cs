@@ -608,8 +608,8 @@ public class MobCharacters : CharacterBase
     /// <param name="impact"></param>
     public override void AddDamage(float damage, Vector3 impact)
     {
-        // Hits are ignored once HP is below zero or while invincible.
-        if (HP < 0 )
+        // Hits are ignored once HP is at or below zero or while invincible.
+        if (HP <= 0 )
         {
             return;
         }

@@ -256,9 +256,9 @@ public class WorldTests : World
         aoi.AddDamage(3, Vector3.zero);
         Assert.True(animator.GetBool("GoNext"));
         Assert.Equal(4, aoi.HP);
-        aoi.HP = -1;
+        aoi.HP = 0;
         aoi.AddDamage(3, Vector3.zero);
-        Assert.Equal(-1, aoi.HP);
+        Assert.Equal(0, aoi.HP);
     }
 
     [Fact]
@@ -274,10 +274,10 @@ public class WorldTests : World
         mob.AddDamage(1, new Vector3(0, -10, -1));
         Assert.Equal(2, mobAnimator.GetInteger("DamageState"));
         Assert.Equal(7, mob.HP);
-        mob.AddDamage(10, new Vector3(0, -10, -1));
+        mob.AddDamage(7, new Vector3(0, -10, -1));
         mob.AddDamage(1, new Vector3(0, 0, -5));
         Assert.Equal(2, mobAnimator.GetInteger("DamageState"));
-        Assert.Equal(-3, mob.HP);
+        Assert.Equal(0, mob.HP);
     }
 
     [Fact]
