@@ -58,10 +58,11 @@ public class GameScene : SceneBase {
 	}
 
     // Update is called once per frame
-    private void LateUpdat() 
+    private void LateUpdate() 
 	{
 		//ロード後にVR視点を強制的に設置
-		if(setUpTimer < 0.1f)
+		// Only the VR rig spawned in Start is reset; the flat player's camera keeps its height.
+		if(InputManager.isVR && InputManager.isInit && setUpTimer < 0.1f)
 		{
 			// Repeats the VR reset every frame for about the first 0.1 seconds, not just once.
 			player.ResetVRPosition();
