@@ -352,7 +352,7 @@ public class CharacterBase : MonoBehaviour
         {
             GameScene.instance.player.immortal = true;
             string[] strs = ArgsParser(str);
-            if (strs.Length != 0)
+            if (strs.Length != 0 && strs[0] != "")
             {
                 bool res = strs[0] == "true" || strs[0] == "TRUE" || strs[0] == "True" || strs[0] == "1";
 

@@ -42,6 +42,7 @@ public class TextWindow : MonoBehaviour
             {
                 animator.SetBool("isEnd", true);
                 parent.removeTalkWindow(this);
+                lifeTime = 0;
             }
         }
 
@@ -178,6 +179,8 @@ public class TextWindow : MonoBehaviour
         if(camNormalizationPosition.x < 0 || camNormalizationPosition.x > 1)
         {
             SimpleAdjust();
+            TweenStart();
+            return;
         }
         isInCamera = true;
         Vector2 canvasSize = PlayerScreenCanvas.instance.GetComponent<Canvas>().GetComponent<RectTransform>().sizeDelta;
