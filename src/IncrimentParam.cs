@@ -11,8 +11,8 @@ public class IncrimentParam : StateMachineBehaviour {
 
 	override public void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 	{
-		int Daio = animator.GetInteger (paramName);
-		animator.SetInteger (paramName, Daio + amount);
+		int value = animator.GetInteger (paramName);
+		animator.SetInteger (paramName, value + amount);
 	}
 
 }
