@@ -211,7 +211,7 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("faceToPlayer("))
         {
             chaser.transform.position = GameScene.instance.player.transform.position;
-            chaser.transform.SetParent(base.transform.parent);
+            chaser.transform.SetParent(transform.parent);
             Vector3 pos = chaser.transform.localPosition;
             Vector2 goal = new Vector2(pos.x, pos.z);
             SetGoal(goal);
@@ -240,7 +240,7 @@ public class CharacterBase : MonoBehaviour
             StructureBase structureBase = SarchTaggedStructure(strs[0]);
             chaser.target = structureBase.transform;
             chaser.transform.position = structureBase.transform.position;
-            chaser.transform.SetParent(base.transform.parent);
+            chaser.transform.SetParent(transform.parent);
             GoalPosition = new Vector2(chaser.transform.localPosition.x, chaser.transform.localPosition.z);
             updateAction = delegate
             {
@@ -255,7 +255,7 @@ public class CharacterBase : MonoBehaviour
             CharacterBase characterBase = SarchTaggedCharacter(strs[0]);
             chaser.target = characterBase.transform;
             chaser.transform.position = characterBase.transform.position;
-            chaser.transform.SetParent(base.transform.parent);
+            chaser.transform.SetParent(transform.parent);
             GoalPosition = new Vector2(chaser.transform.localPosition.x, chaser.transform.localPosition.z);
             isChase = true;
             updateAction = delegate
@@ -291,7 +291,7 @@ public class CharacterBase : MonoBehaviour
             string[] strs = ArgsParser(str);
             walkLimitTimer = float.Parse(strs[0], CultureInfo.InvariantCulture);
             chaser.target = GameScene.instance.player.transform;
-            chaser.transform.SetParent(base.transform.parent);
+            chaser.transform.SetParent(transform.parent);
             isChase = true;
             StartWalk();
         }
