@@ -16,7 +16,7 @@ public class ReverieUtil : MonoBehaviour {
 	public static GameObject AddChild(GameObject parent, GameObject prefab)
 	{
 		//オブジェクト作成
-		GameObject go = Object.Instantiate(prefab) as GameObject;
+		GameObject go = Object.Instantiate(prefab);
 		//子設定
 		if (go != null && parent != null)
 		{
