@@ -96,26 +96,26 @@ public class GameScene : SceneBase {
 	/// </summary>
 	public List<StructureBase> AskStructureWithTag(string tagName)
 	{
-		List<StructureBase> tString = new List<StructureBase>();
+		List<StructureBase> tagged = new List<StructureBase>();
 		for(int i = 0; i < structures.Count ; i ++)
 		{
 			if(structures[i].structureTag == tagName)
-				tString.Add(structures[i]);
+				tagged.Add(structures[i]);
 		}
 
-		return tString;
+		return tagged;
 	}
 
 	public List<CharacterBase> AskCharacterWithTag(string tagName)
 	{
-		List<CharacterBase> tString = new List<CharacterBase>();
+		List<CharacterBase> tagged = new List<CharacterBase>();
 		for(int i = 0; i < characters.Count ; i ++)
 		{
 			if(characters[i].characterTag == tagName)
-				tString.Add(characters[i]);
+				tagged.Add(characters[i]);
 		}
 
-		return tString;
+		return tagged;
 	}
 
 
